@@ -103,22 +103,9 @@ namespace AppServer
 
         public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object[] Params, ref object OwnerData)
         {
-            StringBuilder text = new StringBuilder();
-            int sent = 0;
-            Action<object[]> send = row =>
-            {
-                if (Count <= 0 || sent < Count)
-                {
-                    text.Append(Line(row));
-                    sent++;
-                }
-            };
             if (string.IsNullOrEmpty(CommandText))
-                Database.Run("select * from " + Database.Table(ProviderName), new object[0], send);
-            else
-                Database.Run(CommandText, Params, send);
-            RecsOut = sent;
-            return Encoding.UTF8.GetBytes(text.ToString());
+                return Records("select * from " + Database.Table(ProviderName), new object[0], Count, out RecsOut);
+            return Records(CommandText, Params, Count, out RecsOut);
         }
 
         public object AS_GetParams(string ProviderName, ref object OwnerData)
@@ -128,9 +115,8 @@ namespace AppServer
 
         public object AS_RowRequest(string ProviderName, object Row, int RequestType, ref object OwnerData)
         {
-            StringBuilder text = new StringBuilder();
-            Database.Run("select * from " + Database.Table(ProviderName) + " where \"" + Database.Columns(ProviderName)[0] + "\" = @p1", new[] { Row }, row => text.Append(Line(row)));
-            return Encoding.UTF8.GetBytes(text.ToString());
+            int sent;
+            return Records("select * from " + Database.Table(ProviderName) + " where \"" + Database.Columns(ProviderName)[0] + "\" = @p1", new[] { Row }, 0, out sent);
         }
 
         public object AS_DataRequest(string ProviderName, object[] Data)
@@ -166,11 +152,23 @@ namespace AppServer
         }
 
         /// <summary>
-        /// One row of record text: its fields tab-separated, ended by a line break.
+        /// Record text of the rows sql reads, at most count of them when count > 0: UTF-8 bytes,
+        /// one row a line, fields tab-separated.
         /// </summary>
-        static string Line(object[] row)
+        static byte[] Records(string sql, IList<object> values, int count, out int sent)
         {
-            return string.Join("\t", row) + "\n";
+            StringBuilder text = new StringBuilder();
+            int rows = 0;
+            Database.Run(sql, values, row =>
+            {
+                if (count <= 0 || rows < count)
+                {
+                    text.Append(string.Join("\t", row)).Append('\n');
+                    rows++;
+                }
+            });
+            sent = rows;
+            return Encoding.UTF8.GetBytes(text.ToString());
         }
     }
 }
