@@ -332,18 +332,17 @@ namespace KNmPasunBD
             }
             catch (System.ServiceModel.CommunicationException cex)
             {
-                // Communication and timeout failures do not throw here. They return 0 with the
-                // exception text in p_txtError, and InicializaServer treats 0 as success, so a
-                // reconnect can continue even when this login did not reach the server.
+                // Communication and timeout failures do not throw here. They return 1, a failed
+                // login, with the exception text in p_txtError, so InicializaServer raises it.
                 p_data_out = 0;
                 p_txtError = cex.Message;
-                return 0;
+                return 1;
             }
             catch (System.TimeoutException tex)
             {
                 p_data_out = 0;
                 p_txtError = tex.Message;
-                return 0;
+                return 1;
             }
             catch (Exception ex)
             {

@@ -202,6 +202,7 @@ namespace KNmPasunBD.Tests
             using (KNmPasun pasun = Connect(seededUser))
             using (KNmPasun refusedLogin = Connect(new object[] { "ADMIN", "mala" }))
             using (KNmPasun generic = Connect(seededUser))
+            using (KNmPasun login = Connect(seededUser))
             {
                 RestartServer();
                 Assert.Equal(new object[] { 1L }, Sql(pasun, "select 1"));
@@ -211,6 +212,8 @@ namespace KNmPasunBD.Tests
                 string error;
                 Assert.Equal("Usuario o clave incorrectos", Assert.Throws<COMException>(() => refusedLogin.EjecutarSQL(new object[] { "select 1" }, out datos, out error)).Message);
                 Assert.EndsWith("por favor ingrese nuevamente", Assert.Throws<COMException>(() => generic.Generic(new object[] { "select 1" }, out datos)).Message);
+                Assert.Equal(1, login.ProgramLogin(seededUser, out datos, out error));
+                Assert.NotEmpty(error);
             }
         }
 
