@@ -132,9 +132,8 @@ namespace KNmPasunBD
             try
             {
                 res = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref extra, ref OwnerData);
-                // The caller's Params is always reset to "" after a successful call. The updated
-                // extra array the service hands back by ref is never copied back to the caller.
-                Params = "";
+                // The extra array the service hands back by ref is copied back to the caller's Params.
+                Params = extra;
                 return res;
             }
             catch (System.ServiceModel.FaultException fex)
@@ -145,14 +144,14 @@ namespace KNmPasunBD
             {
                 InicializaServer();
                 res2 = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref extra, ref OwnerData);
-                Params = "";
+                Params = extra;
                 return res2;
             }
             catch (System.TimeoutException)
             {
                 InicializaServer();
                 res3 = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref extra, ref OwnerData);
-                Params = "";
+                Params = extra;
                 return res3;
             }
             catch (Exception ex)

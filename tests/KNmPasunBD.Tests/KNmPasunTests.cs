@@ -162,7 +162,7 @@ namespace KNmPasunBD.Tests
                 object parametros = new object[] { "COMPRAS" }, ownerData = null;
                 object records = pasun.AS_GetRecords("programas", 0, out recsOut, 0, "select * from programas where codigo = @p1", ref parametros, ref ownerData);
                 Assert.Equal("COMPRAS\tC:\\Programas\\Compras.exe\n", Encoding.UTF8.GetString((byte[])records));
-                Assert.Equal("", parametros);
+                Assert.Equal(new object[] { "COMPRAS" }, parametros);
                 records = pasun.AS_GetRecords("programas", 1, out recsOut, 0, "", ref parametros, ref ownerData);
                 Assert.Equal(1, recsOut);
                 Assert.Equal("codigo,ruta", pasun.AS_GetParams("programas", ref ownerData));
@@ -234,7 +234,7 @@ namespace KNmPasunBD.Tests
                 object parametros = DBNull.Value, ownerData = null, datos;
                 pasun.AS_GetRecords("usuarios", 0, out recsOut, 0, null, ref parametros, ref ownerData);
                 Assert.Equal(1, recsOut);
-                Assert.Equal("", parametros);
+                Assert.Equal(new object[] { "" }, parametros);
                 Assert.Equal("", pasun.AS_DataRequest("usuarios", DBNull.Value));
                 Assert.Contains("Empty SQL", Assert.Throws<COMException>(() => pasun.Generic(DBNull.Value, out datos)).Message);
                 Assert.Equal(DBNull.Value, pasun.AS_ApplyUpdates("salidas", Encoding.UTF8.GetBytes("P\tU\tF\n"), -1, out errorCount, ref ownerData));
