@@ -16,7 +16,7 @@ namespace KNmPasunBD
         /// Set_Appserver must be called before any other member, because every other call goes
         /// through the channel it creates.
         /// </summary>
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
         int ProgramLogin(Object p_data_in, out Object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out  Object pDataOUT);
         DateTime BuscarFechaServidor();

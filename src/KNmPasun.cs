@@ -21,8 +21,8 @@ namespace KNmPasunBD
         Object g_data_out = null;
         string g_Txterror = null;
 
-        string g_valueA = null;
-        string g_valueB = null;
+        string g_host = null;
+        string g_port = null;
         public KNmPasun()
         {
         }
@@ -35,7 +35,7 @@ namespace KNmPasunBD
         {
             // The channel is rebuilt from the last values given to Set_Appserver. A faulted WCF
             // channel cannot be used again, so a new one is needed before the retry.
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             // This replays the last login payload saved by ProgramLogin. If ProgramLogin has never
             // been called, g_data_in is null and the login is attempted with a null array. A
             // return of 1 is treated as a failed login and raised with the server's error text.
@@ -44,11 +44,11 @@ namespace KNmPasunBD
                 throw new COMException(g_Txterror);
             }
         }
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            com = new ServiceWrapper<IAppServerService>(valueA, valueB).Channel;
+            g_host = host;
+            g_port = port;
+            com = new ServiceWrapper<IAppServerService>(host, port).Channel;
         }
         #region Midas
 
