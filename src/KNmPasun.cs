@@ -319,9 +319,9 @@ namespace KNmPasunBD
                 g_data_in = p_data_in;
                 Object[] puente = (Object[])p_data_in;
                 Object[] vectorDatos;
-                int count = com.ProgramLogin(puente, out vectorDatos, out p_txtError);
+                int result = com.ProgramLogin(puente, out vectorDatos, out p_txtError);
                 p_data_out = vectorDatos;
-                return count;
+                return result;
 
 
             }
@@ -468,8 +468,7 @@ namespace KNmPasunBD
             try
             {
                 Object[] datoAux = (Object[])pDataIN;
-                int par_Numpar = com.GenerarRMT(datoAux);
-                return par_Numpar;
+                return com.GenerarRMT(datoAux);
             }
             catch (System.ServiceModel.FaultException fex)
             {
